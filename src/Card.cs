@@ -27,7 +27,7 @@ namespace PMCalculator
 
         public Card(string value)
         {
-            if (ChekInputData(value))
+            if (ChekInputData(ref value))
             {
                 _valueX = Ranks.IndexOf(value[0]);
                 _valueY = Suits.IndexOf(value[1]);
@@ -55,13 +55,13 @@ namespace PMCalculator
             CalculateValue();
         }
 
-        bool ChekInputData(string value)
+        bool ChekInputData(ref string value)
         {
             // A card must be exactly a rank character followed by a suit character, where '?'
             // stands for either.
             if (value.Length != 2) return false;
-            // A Latin X is changed to the Cyrillic Х rank letter. Only the local copy is changed,
-            // so the constructor still looks up the raw text and gets -1 for X.
+            // A Latin X is changed to the Cyrillic Х rank letter, and the changed text is handed
+            // back so the constructor looks up the rank of the text that was accepted.
             Regex r = new Regex("X");
             value = r.Replace(value, "Х");
             r = new Regex(@"([6789ХВДКТ\?][чбкп\?])", RegexOptions.Compiled);

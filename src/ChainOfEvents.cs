@@ -221,9 +221,8 @@ namespace PMCalculator
                     ChainOfEvents.Append(Card.Suits[(_IntPermutation[startIndexOfNextCard] - _IntPermutation[startIndexOfNextCard] % 9) / 9]);
                     if (nessesaryLine[startIndexOfNextCard] == 0)
                         ChainOfEvents.Append(']');
-                    // The literal 35 ties this spacing rule to a 36-card layout; the last card
-                    // gets no trailing space.
-                    if (startIndexOfNextCard != 35 && startIndexOfNextCard >= 2 && !Card.IsSuitOrRankSame(ref _IntPermutation[startIndexOfNextCard], ref _IntPermutation[startIndexOfNextCard - 2]))
+                    // The last card gets no trailing space.
+                    if (startIndexOfNextCard != _length - 1 && startIndexOfNextCard >= 2 && !Card.IsSuitOrRankSame(ref _IntPermutation[startIndexOfNextCard], ref _IntPermutation[startIndexOfNextCard - 2]))
                         ChainOfEvents.Append(' ');
                     else
                         if (startIndexOfNextCard == 0 || startIndexOfNextCard == 1)

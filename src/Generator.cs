@@ -1,7 +1,20 @@
 using System;
+using System.Collections.Generic;
 
 namespace PMCalculator
 {
+    /// <summary>
+    /// The status a card must end with in the fold; HexTemplate codes 0, 1 and 2 give the first
+    /// three.
+    /// </summary>
+    enum ChkStatus
+    {
+        dontOnlyCard,
+        hvCardLeft,
+        hvCardTop,
+        onlyCard
+    }
+
     class Generator
     {
         public enum TypeOfGenerator
@@ -56,8 +69,8 @@ namespace PMCalculator
 
         void ReCountTemplate()
         {
-            // Template codes: 0-35 pin a card to its slot, 36-39 ask for a rank, 40-48 ask for a
-            // suit, 49 is a free slot and 50 expands into a random run of free slots.
+            // Template codes: 0-35 pin a card to its slot, 36-39 ask for a suit, 40-48 ask for a
+            // rank, 49 is a free slot and 50 expands into a random run of free slots.
             var t = Array.FindAll(Template, v => v == 50);
             CountOfMetaMulty = t.Length;
             var p = Array.FindAll(Template, v => v >= 0 && v <= 49);
@@ -81,9 +94,9 @@ namespace PMCalculator
                 {
                     OneceUseTemplate[p] = temp; DontMove[p] = true; p++;
                 }
-                else if (temp >= 36 && temp == 49)
+                else if (temp >= 36 && temp <= 49)
                 {
-                    OneceUseTemplate[p] = temp;
+                    OneceUseTemplate[p] = temp; p++;
                 }
                 else if (temp == 50)
                 {
@@ -120,9 +133,9 @@ namespace PMCalculator
             int i = 0;
             while (i == index || DontMove[i] ||
                 !((OneceUseTemplate[index] >= 36 && OneceUseTemplate[index] <= 39 &&
-                    Permutation[i] % 9 == OneceUseTemplate[index] - 36 ||
+                    (Permutation[i] - Permutation[i] % 9) / 9 == OneceUseTemplate[index] - 36 ||
                     OneceUseTemplate[index] >= 40 && OneceUseTemplate[index] <= 48 &&
-                    (Permutation[i] - Permutation[i] % 9) / 9 == OneceUseTemplate[index] - 40) &&
+                    Permutation[i] % 9 == OneceUseTemplate[index] - 40) &&
                     Array.IndexOf(result, i) == -1))
             {
                 i++;
@@ -176,21 +189,19 @@ namespace PMCalculator
                     change(ref Permutation[i], ref Permutation[j]);
             }
             // Tries to make the last needed card match the card two places before it by rank or
-            // suit. The search compares with the deck's last card and swaps into the
-            // third-from-last slot, so it matches the needed range only when LengthOfNeededCoE is
-            // 36.
+            // suit, by swapping a card that matches it into the slot two places before it.
             if (!Card.IsSuitOrRankSame(ref Permutation[LengthOfNeededCoE - 1], ref Permutation[LengthOfNeededCoE - 3]) && !DontMove[LengthOfNeededCoE - 3] && !DontMove[LengthOfNeededCoE - 1])
             {
                 for (i = 0; i < Permutation.Length; i++)
-                    if (Card.IsSuitOrRankSame(ref Permutation[i], ref Permutation[Permutation.Length - 1]) && !DontMove[i])
+                    if (Card.IsSuitOrRankSame(ref Permutation[i], ref Permutation[LengthOfNeededCoE - 1]) && !DontMove[i])
                     {
-                        change(ref Permutation[i], ref Permutation[Permutation.Length - 3]);
+                        change(ref Permutation[i], ref Permutation[LengthOfNeededCoE - 3]);
                         break;
                     }
             }
             for (i = 0; i < Permutation.Length; i++)
             {
-                if (OneceUseTemplate[i] != 50 && (OneceUseTemplate[i] < 0 || OneceUseTemplate[i] >= Permutation.Length))
+                if (OneceUseTemplate[i] != 49 && (OneceUseTemplate[i] < 0 || OneceUseTemplate[i] >= Permutation.Length))
                 {
                     int[] ind = FindAndPaste(i, null);
                     for (int q = 0; q < ind.Length - 1; q++)
@@ -248,7 +259,7 @@ namespace PMCalculator
                 while (p2[i]) i++;
                 if (IsCorrect(Permutation2[c3], dinamicFACT[Permutation2[i]], Permutation2[c1], dinamicFACT[Permutation2[c1]]))
                 {
-                    if (!Card.IsSuitOrRankSame(ref Permutation2[c3], ref Permutation2[c1]))
+                    if (Card.IsSuitOrRankSame(ref Permutation2[c3], ref Permutation2[c1]))
                     {
                         if (dinamicFACT[Permutation2[c3]] == (int)ChkStatus.hvCardLeft)
                             dinamicFACT[Permutation2[c3]] = (int)ChkStatus.onlyCard;
@@ -268,8 +279,8 @@ namespace PMCalculator
                     }
                     else
                     {
-                        if (!(IsCorrect(Permutation2[i + 1], dinamicFACT[Permutation2[c1]], Permutation2[i - 1],
-                            dinamicFACT[Permutation2[i - 1]]) && c3 != 0))
+                        if (IsCorrect(Permutation2[i + 1], dinamicFACT[Permutation2[i]], Permutation2[i - 1],
+                            dinamicFACT[Permutation2[i - 1]]) || c3 == 0)
                         {
                             c3++;
                             while (c3 < Card.TraditionalLength - 2 && p2[c3]) c3++;
@@ -367,9 +378,9 @@ namespace PMCalculator
                     else if (OneceUseTemplate[i] >= 0 && OneceUseTemplate[i] <= Card.TraditionalLength - 1)
                         fl = n[p[i]] == OneceUseTemplate[i];
                     else if (OneceUseTemplate[i] >= 36 && OneceUseTemplate[i] <= 39)
-                        fl = n[p[i]] % Card.TraditionalCountOfRanks == OneceUseTemplate[i] - 36;
+                        fl = (n[p[i]] - n[p[i]] % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks == OneceUseTemplate[i] - 36;
                     else if (OneceUseTemplate[i] >= 40 && OneceUseTemplate[i] <= 48)
-                        fl = (n[p[i]] - n[p[i]] % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks == OneceUseTemplate[i] - 40;
+                        fl = n[p[i]] % Card.TraditionalCountOfRanks == OneceUseTemplate[i] - 40;
                 }
                 while (FindCopy(p[i], i, p) || !fl);
                 if (p[i] < Card.TraditionalLength)
@@ -404,7 +415,7 @@ namespace PMCalculator
                 }
                 // The first two slots cannot be checked yet, so they advance unless the first card
                 // needs a card on top.
-                if (i < 2 && dinamicFACT[Permutation2[0]] != (int)ChkStatus.hvCardTop) i++;
+                else if (i < 2 && dinamicFACT[Permutation2[0]] != (int)ChkStatus.hvCardTop) i++;
                 // A full layout is accepted only when its last card does not require collapse and
                 // the absorbed prefix ends three from the end. Otherwise the last unpinned slot is
                 // retried.
@@ -465,9 +476,57 @@ namespace PMCalculator
             return CS;
         }
 
+        /// <summary>
+        /// One attempt of the special generator: lays Permutation anew from OneceUseTemplate,
+        /// every card once. Pinned slots get their cards, each request gets a random card that
+        /// meets it, then the other slots, from slot 0 up, get a random card taken from those that
+        /// match the card two slots before it whenever one is left, so the layout folds as it is
+        /// laid.
+        /// </summary>
         void SpecialCreationAlg()
         {
-
+            bool[] laid = new bool[Permutation.Length];
+            int i;
+            for (i = 0; i < Permutation.Length; i++)
+            {
+                Permutation[i] = -1;
+                if (DontMove[i])
+                {
+                    Permutation[i] = OneceUseTemplate[i];
+                    laid[Permutation[i]] = true;
+                }
+            }
+            // Draws a random card not yet laid among those that pass the test, or -1 when there is
+            // none.
+            int Take(Predicate<int> test)
+            {
+                List<int> cards = new List<int>();
+                for (int c = 0; c < laid.Length; c++)
+                    if (!laid[c] && test(c))
+                        cards.Add(c);
+                if (cards.Count == 0)
+                    return -1;
+                int card = cards[rand.Next(cards.Count)];
+                laid[card] = true;
+                return card;
+            }
+            // A request that no card is left for stays empty and is filled as a free slot.
+            for (i = 0; i < Permutation.Length; i++)
+            {
+                int code = OneceUseTemplate[i];
+                if (code >= 36 && code <= 39)
+                    Permutation[i] = Take(c => c / Card.TraditionalCountOfRanks == code - 36);
+                else if (code >= 40 && code <= 48)
+                    Permutation[i] = Take(c => c % Card.TraditionalCountOfRanks == code - 40);
+            }
+            for (i = 0; i < Permutation.Length; i++)
+                if (Permutation[i] == -1)
+                {
+                    if (i >= 2)
+                        Permutation[i] = Take(c => Card.IsSuitOrRankSame(ref c, ref Permutation[i - 2]));
+                    if (Permutation[i] == -1)
+                        Permutation[i] = Take(c => true);
+                }
         }
 
         /// <summary>
