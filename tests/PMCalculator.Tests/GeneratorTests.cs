@@ -65,10 +65,10 @@ namespace PMCalculator.Tests
         {
             // The layout of ProgramTests' hexgenerate test with slots 1 and 2 free; the search finds
             // it again.
-            string[] layout = "8ч Дб 6ч Вп 6б Дп Тб Кк Тп Хп 7б Кп Хб 9п 9к Тк 9б 8к 6п 8б 7к 8п Тч 7п Дк 7ч Хк 6к Хч Вк Дч 9ч Вч Кб Кч Вб".Split(' ');
+            string[] layout = ProgramTests.HexLayout.Split(' ');
             int[] template = Array.ConvertAll(layout, c => new Card(c).Value);
             template[1] = template[2] = 49;
-            int[] hexTemplate = Array.ConvertAll("220020022222022220022002222002002220".ToCharArray(), c => c - '0');
+            int[] hexTemplate = Array.ConvertAll(ProgramTests.HexBits.ToCharArray(), c => c - '0');
             Generator generator = new Generator(template, hexTemplate, Generator.TypeOfGenerator.Random);
             for (int n = 0; n < 20; n++)
             {

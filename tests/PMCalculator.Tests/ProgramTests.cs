@@ -10,6 +10,9 @@ namespace PMCalculator.Tests
     public class ProgramTests
     {
         public const string Ordered = "6ч 7б 8к 9п Хч Вб Дк Кп Тч 6б 7к 8п 9ч Хб Вк Дп Кч Тб 6к 7п 8ч 9б Хк Вп Дч Кб Тк 6п 7ч 8б 9к Хп Вч Дб Кк Тп";
+        // A layout that hexgenerate returned for the default layout's bits, and those bits.
+        public const string HexLayout = "8ч Дб 6ч Вп 6б Дп Тб Кк Тп Хп 7б Кп Хб 9п 9к Тк 9б 8к 6п 8б 7к 8п Тч 7п Дк 7ч Хк 6к Хч Вк Дч 9ч Вч Кб Кч Вб";
+        public const string HexBits = "220020022222022220022002222002002220";
 
         static (int code, string output, string error) Run(params string[] args)
         {
@@ -120,13 +123,10 @@ namespace PMCalculator.Tests
         [Fact(Timeout = 60000)]
         public async Task Hexgenerate_PinnedLayoutWithItsOwnBits_IsAcceptedAtOnce()
         {
-            // A layout that hexgenerate returned for the default layout's bits.
-            const string layout = "8ч Дб 6ч Вп 6б Дп Тб Кк Тп Хп 7б Кп Хб 9п 9к Тк 9б 8к 6п 8б 7к 8п Тч 7п Дк 7ч Хк 6к Хч Вк Дч 9ч Вч Кб Кч Вб";
-
-            var (code, output, _) = await Task.Run(() => Run("hexgenerate", "Random", "220020022222022220022002222002002220", "1", layout, "ChainOfEvents", "Hexagrams"));
+            var (code, output, _) = await Task.Run(() => Run("hexgenerate", "Random", HexBits, "1", HexLayout, "ChainOfEvents", "Hexagrams"));
 
             Assert.Equal(0, code);
-            Assert.Equal(layout, string.Join(" ", Layouts(output).Single().cards));
+            Assert.Equal(HexLayout, string.Join(" ", Layouts(output).Single().cards));
             Assert.Contains("Hexagrams: H1:h(ч)=110010011(37); h(б)=111011110(43); h(к)=011001111(6); h(п)=001001110(47); ", output);
         }
     }
