@@ -364,15 +364,20 @@ namespace PMCalculator
                 {
                     if (!m[i]) p[i]++;
                     // Every position was tried for this slot, so the slot is reset, its card
-                    // status restored, and the previous slot advanced.
+                    // status restored, and the previous unpinned slot advanced; pinned slots on
+                    // the way back are reset too.
                     while (p[i] >= Card.TraditionalLength)
                     {
-                        if (Permutation2[i] != -1)
-                            dinamicFACT[Permutation2[i]] = dinamicTASK[Permutation2[i]];
-                        Permutation2[i] = -1;
-                        if (!m[i]) p[i] = -1;
-                        i--;
-                        if (!m[i]) p[i]++;
+                        do
+                        {
+                            if (Permutation2[i] != -1)
+                                dinamicFACT[Permutation2[i]] = dinamicTASK[Permutation2[i]];
+                            Permutation2[i] = -1;
+                            if (!m[i]) p[i] = -1;
+                            i--;
+                        }
+                        while (m[i]);
+                        p[i]++;
                     }
                     if (OneceUseTemplate[i] == 49) fl = true;
                     else if (OneceUseTemplate[i] >= 0 && OneceUseTemplate[i] <= Card.TraditionalLength - 1)
@@ -397,7 +402,12 @@ namespace PMCalculator
                         { while (m[xx]) xx--; }
                         if (xx != -1 && xx != i)
                         {
-                            i = xx - 1;
+                            // The slot before xx is advanced; where it is pinned, the last
+                            // unpinned slot up to xx is advanced instead, and the slots after it
+                            // are cleared.
+                            i = m[xx - 1] ? xx : xx - 1;
+                            while (m[i]) i--;
+                            xx = i + 1;
                             while (xx != Card.TraditionalLength && Permutation2[xx] != -1)
                             {
                                 dinamicFACT[Permutation2[xx]] = dinamicTASK[Permutation2[xx]];

@@ -60,14 +60,17 @@ namespace PMCalculator.Tests
             Assert.Equal(expected, (bool)isCorrect.Invoke(generator, new object[] { new Card(c3).Value, dinc2, new Card(c1).Value, dinc1 }));
         }
 
-        [Fact(Timeout = 60000)]
-        public async Task HexTemplate_SearchMovesTheSecondSlotOnAfterAFailedCheck()
+        [Theory(Timeout = 60000)]
+        [InlineData(1, 2)]          // the second slot moves on after a failed check
+        [InlineData(0, 2, 4, 6, 8)] // backtracking steps over the pinned slots between free ones
+        public async Task HexTemplate_SearchFindsThePinnedLayoutAgain(params int[] free)
         {
-            // The layout of ProgramTests' hexgenerate test with slots 1 and 2 free; the search finds
-            // it again.
+            // The layout of ProgramTests' hexgenerate test with the given slots free; the search
+            // finds it again.
             string[] layout = ProgramTests.HexLayout.Split(' ');
             int[] template = Array.ConvertAll(layout, c => new Card(c).Value);
-            template[1] = template[2] = 49;
+            foreach (int slot in free)
+                template[slot] = 49;
             int[] hexTemplate = Array.ConvertAll(ProgramTests.HexBits.ToCharArray(), c => c - '0');
             Generator generator = new Generator(template, hexTemplate, Generator.TypeOfGenerator.Random);
             for (int n = 0; n < 20; n++)
