@@ -217,8 +217,8 @@ namespace PMCalculator
                         ChainOfEvents.Append('[');
                     // Cards are coded 0..35 as suit * 9 + rank: for code 23, rank is 23 % 9 = 5
                     // and suit is (23 - 5) / 9 = 2.
-                    ChainOfEvents.Append(Card.Ranks[_IntPermutation[startIndexOfNextCard] % 9]);
-                    ChainOfEvents.Append(Card.Suits[(_IntPermutation[startIndexOfNextCard] - _IntPermutation[startIndexOfNextCard] % 9) / 9]);
+                    ChainOfEvents.Append(Card.Ranks[_IntPermutation[startIndexOfNextCard] % Card.TraditionalCountOfRanks]);
+                    ChainOfEvents.Append(Card.Suits[(_IntPermutation[startIndexOfNextCard] - _IntPermutation[startIndexOfNextCard] % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks]);
                     if (nessesaryLine[startIndexOfNextCard] == 0)
                         ChainOfEvents.Append(']');
                     // The last card gets no trailing space.
@@ -395,7 +395,7 @@ namespace PMCalculator
                 if (levels.Count <= number)
                     levels.Add(0);
                 // Example: rank 7 adds 3, rank 1 adds -3.
-                levels[number] += (_IntPermutation[indexOfCard] % 9) - 4;
+                levels[number] += (_IntPermutation[indexOfCard] % Card.TraditionalCountOfRanks) - 4;
                 if (indexOfCard >= 2 && Card.IsSuitOrRankSame(ref _IntPermutation[indexOfCard - 2], ref _IntPermutation[indexOfCard]))
                     number++;
             }
@@ -442,7 +442,7 @@ namespace PMCalculator
             int indexOfSimilarCard = 0;
             int startIndexOfChain = -1;
             bool[] hand = new bool[Card.TraditionalLength];
-            int[,] MasAr = new int[2, 4];
+            int[,] MasAr = new int[2, Card.TraditionalCountOfSuits];
             // h36 is a field kept between calls and must be cleared so marks from an earlier
             // sequence do not remain.
             Array.Clear(h36, 0, h36.Length);
@@ -509,11 +509,11 @@ namespace PMCalculator
             startIndexOfNextCard = 0;
             // Copy h36 into _hexes[1] as rank by suit: entry 9 * suit + rank lands at [1, rank,
             // suit].
-            while (startIndexOfNextCard < 4)
+            while (startIndexOfNextCard < Card.TraditionalCountOfSuits)
             {
                 indexOfSimilarCard = 0;
-                for (; indexOfSimilarCard < 9; indexOfSimilarCard++)
-                    _hexes[1, indexOfSimilarCard, startIndexOfNextCard] = h36[9 * startIndexOfNextCard + indexOfSimilarCard];
+                for (; indexOfSimilarCard < Card.TraditionalCountOfRanks; indexOfSimilarCard++)
+                    _hexes[1, indexOfSimilarCard, startIndexOfNextCard] = h36[Card.TraditionalCountOfRanks * startIndexOfNextCard + indexOfSimilarCard];
                 startIndexOfNextCard++;
             }
             startIndexOfNextCard = 0;
@@ -524,7 +524,7 @@ namespace PMCalculator
                 startIndexOfNextCard = startIndexOfNextCard == 1 ? 2 : startIndexOfNextCard;
                 startIndexOfNextCard = startIndexOfNextCard == 3 ? 5 : startIndexOfNextCard;
                 indexOfSimilarCard = 0;
-                while (indexOfSimilarCard < 4)
+                while (indexOfSimilarCard < Card.TraditionalCountOfSuits)
                 {
                     // Row 0 of MasAr takes the four suit bits of the first rank row and row 1
                     // takes those of the next rank row.
@@ -624,10 +624,10 @@ namespace PMCalculator
                 // row and rows not in any pair keep the values copied from h36.
                 if (NeedBalanceAndCanBalance == 1)
                 {
-                    int[] Hex1 = new int[4];
-                    int[] Hex2 = new int[4];
+                    int[] Hex1 = new int[Card.TraditionalCountOfSuits];
+                    int[] Hex2 = new int[Card.TraditionalCountOfSuits];
                     int Parameter = 0;
-                    while (Parameter < 4)
+                    while (Parameter < Card.TraditionalCountOfSuits)
                     {
                         Hex1[Parameter] = MasAr[0, Parameter];
                         Hex2[Parameter] = MasAr[1, Parameter];
@@ -641,7 +641,7 @@ namespace PMCalculator
                     if (sumGex1 == 3 || sumGex1 == 4)
                     {
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter] = (Hex1[Parameter] + 1) % 2;
                             Parameter++;
@@ -649,7 +649,7 @@ namespace PMCalculator
                         // кожну лінію 1-го плюсуємо з відповідною лініє 2-го,
                         // таким чином вони протирічлять в залежності від типу гексаграму.
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             // For each line: 0+0 becomes 0, 1+1 becomes 2, 0+1 becomes 1; a first
                             // bit of 1 paired with 0 is raised to 2. After adding 1 and taking %
@@ -660,19 +660,19 @@ namespace PMCalculator
                             Parameter++;
                         }
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter]++;
                             Parameter++;
                         }
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter] = Hex1[Parameter] % 2;
                             Parameter++;
                         }
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter] = (Hex1[Parameter] + 1) % 2;
                             Parameter++;
@@ -683,7 +683,7 @@ namespace PMCalculator
                         // кожну лінію 1-го плюсуємо з відповідною лініє 2-го,
                         // таким чином вони протирічлять в залежності від типу гексаграму.
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter] = Hex1[Parameter] + Hex2[Parameter];
                             if (Hex1[Parameter] == 1 && Hex2[Parameter] == 0)
@@ -691,13 +691,13 @@ namespace PMCalculator
                             Parameter++;
                         }
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter]++;
                             Parameter++;
                         }
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             Hex1[Parameter] = Hex1[Parameter] % 2;
                             Parameter++;
@@ -710,14 +710,14 @@ namespace PMCalculator
                     if (sumGex1 == 4 && sumBalanced == 3 || sumBalanced == 2 || sumGex1 == 0 && sumBalanced == 1)
                     {
                         Parameter = 0;
-                        while (Parameter < 4)
+                        while (Parameter < Card.TraditionalCountOfSuits)
                         {
                             MasAr[0, Parameter] = Hex1[Parameter];
                             Parameter++;
                         }
                     }
                     indexOfSimilarCard = 0;
-                    for (; indexOfSimilarCard < 4; indexOfSimilarCard++)
+                    for (; indexOfSimilarCard < Card.TraditionalCountOfSuits; indexOfSimilarCard++)
                         _hexes[1, startIndexOfNextCard, indexOfSimilarCard] = MasAr[0, indexOfSimilarCard];
                 }
             }
@@ -874,17 +874,17 @@ namespace PMCalculator
                 int[] DefaultHexagram = new int[6];
                 // _hexes[0] is rebuilt here on each read, because CountHexagrams fills only
                 // _hexes[1].
-                for (j = 0; j < 4; j++)
+                for (j = 0; j < Card.TraditionalCountOfSuits; j++)
                 {
-                    for (i = 0; i < 9; i++)
-                        _hexes[0, i, j] = h36[9 * j + i];
+                    for (i = 0; i < Card.TraditionalCountOfRanks; i++)
+                        _hexes[0, i, j] = h36[Card.TraditionalCountOfRanks * j + i];
                 }
                 Hexagrams.Append("H1:");
-                for (j = 0; j < 4; j++)
+                for (j = 0; j < Card.TraditionalCountOfSuits; j++)
                 {
                     temp = 0;
                     Hexagrams.Append(String.Format("h({0})=", Card.Suits[j]));
-                    for (i = 0; i < 9; i++)
+                    for (i = 0; i < Card.TraditionalCountOfRanks; i++)
                     {
                         Hexagrams.Append(_hexes[0, i, j].ToString());
                         // Ranks 1, 3 and 6 are printed but excluded, so exactly six bits reach
@@ -901,11 +901,11 @@ namespace PMCalculator
                 {
                     Hexagrams.Append("\r\n");
                     Hexagrams.Append("H2:");
-                    for (j = 0; j < 4; j++)
+                    for (j = 0; j < Card.TraditionalCountOfSuits; j++)
                     {
                         temp = 0;
                         Hexagrams.Append(String.Format("h({0})=", Card.Suits[j]));
-                        for (i = 0; i < 9; i++)
+                        for (i = 0; i < Card.TraditionalCountOfRanks; i++)
                         {
                             Hexagrams.Append(_hexes[1, i, j].ToString());
                             if (i != 1 && i != 3 && i != 6)
@@ -930,15 +930,15 @@ namespace PMCalculator
         /// </summary>
         int DifferenceRank(ref int a, ref int b)
         {
-            int c = (b % 9 - 4) - (a % 9 - 4);
+            int c = (b % Card.TraditionalCountOfRanks - 4) - (a % Card.TraditionalCountOfRanks - 4);
             int temp;
             if (c <= 4 && c >= -4)
                 temp = c;
             else
                 if (c <= 4 && c < -4)
-                temp = (c + 9);
+                temp = (c + Card.TraditionalCountOfRanks);
             else
-                temp = (c - 9);
+                temp = (c - Card.TraditionalCountOfRanks);
             return temp;
         }
         #endregion
@@ -950,7 +950,7 @@ namespace PMCalculator
         /// </summary>
         int DifferenceSuit(ref int a, ref int b)
         {
-            int result = (4 * ((a - a % 9) / 9)) + ((b - b % 9) / 9);
+            int result = (Card.TraditionalCountOfSuits * ((a - a % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks)) + ((b - b % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks);
             return result;
         }
         #endregion

@@ -133,9 +133,9 @@ namespace PMCalculator
             int i = 0;
             while (i == index || DontMove[i] ||
                 !((OneceUseTemplate[index] >= 36 && OneceUseTemplate[index] <= 39 &&
-                    (Permutation[i] - Permutation[i] % 9) / 9 == OneceUseTemplate[index] - 36 ||
+                    (Permutation[i] - Permutation[i] % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks == OneceUseTemplate[index] - 36 ||
                     OneceUseTemplate[index] >= 40 && OneceUseTemplate[index] <= 48 &&
-                    Permutation[i] % 9 == OneceUseTemplate[index] - 40) &&
+                    Permutation[i] % Card.TraditionalCountOfRanks == OneceUseTemplate[index] - 40) &&
                     Array.IndexOf(result, i) == -1))
             {
                 i++;
