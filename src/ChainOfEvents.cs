@@ -931,15 +931,13 @@ namespace PMCalculator
         int DifferenceRank(ref int a, ref int b)
         {
             int c = (b % Card.TraditionalCountOfRanks - 4) - (a % Card.TraditionalCountOfRanks - 4);
-            int temp;
             if (c <= 4 && c >= -4)
-                temp = c;
+                return c;
             else
                 if (c <= 4 && c < -4)
-                temp = (c + Card.TraditionalCountOfRanks);
+                return c + Card.TraditionalCountOfRanks;
             else
-                temp = (c - Card.TraditionalCountOfRanks);
-            return temp;
+                return c - Card.TraditionalCountOfRanks;
         }
         #endregion
 
@@ -950,8 +948,7 @@ namespace PMCalculator
         /// </summary>
         int DifferenceSuit(ref int a, ref int b)
         {
-            int result = (Card.TraditionalCountOfSuits * ((a - a % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks)) + ((b - b % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks);
-            return result;
+            return (Card.TraditionalCountOfSuits * ((a - a % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks)) + ((b - b % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks);
         }
         #endregion
 

@@ -71,10 +71,8 @@ namespace PMCalculator
         {
             // Template codes: 0-35 pin a card to its slot, 36-39 ask for a suit, 40-48 ask for a
             // rank, 49 is a free slot and 50 expands into a random run of free slots.
-            var t = Array.FindAll(Template, v => v == 50);
-            CountOfMetaMulty = t.Length;
-            var p = Array.FindAll(Template, v => v >= 0 && v <= 49);
-            CountOfTemplate = p.Length;
+            CountOfMetaMulty = Array.FindAll(Template, v => v == 50).Length;
+            CountOfTemplate = Array.FindAll(Template, v => v >= 0 && v <= 49).Length;
         }
 
         /// <summary>
