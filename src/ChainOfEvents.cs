@@ -210,31 +210,30 @@ namespace PMCalculator
                 nessesaryLine[_length - 1] = 1;
                 indexOfCard = 0;
                 ChainOfEvents.Append("  <");
-                startIndexOfNextCard = 0;
-                while (startIndexOfNextCard < _length)
+                while (indexOfCard < _length)
                 {
-                    if (nessesaryLine[startIndexOfNextCard] == 0)
+                    if (nessesaryLine[indexOfCard] == 0)
                         ChainOfEvents.Append('[');
                     // Cards are coded 0..35 as suit * 9 + rank: for code 23, rank is 23 % 9 = 5
                     // and suit is (23 - 5) / 9 = 2.
-                    ChainOfEvents.Append(Card.Ranks[_IntPermutation[startIndexOfNextCard] % Card.TraditionalCountOfRanks]);
-                    ChainOfEvents.Append(Card.Suits[(_IntPermutation[startIndexOfNextCard] - _IntPermutation[startIndexOfNextCard] % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks]);
-                    if (nessesaryLine[startIndexOfNextCard] == 0)
+                    ChainOfEvents.Append(Card.Ranks[_IntPermutation[indexOfCard] % Card.TraditionalCountOfRanks]);
+                    ChainOfEvents.Append(Card.Suits[(_IntPermutation[indexOfCard] - _IntPermutation[indexOfCard] % Card.TraditionalCountOfRanks) / Card.TraditionalCountOfRanks]);
+                    if (nessesaryLine[indexOfCard] == 0)
                         ChainOfEvents.Append(']');
                     // The last card gets no trailing space.
-                    if (startIndexOfNextCard != _length - 1 && startIndexOfNextCard >= 2 && !Card.IsSuitOrRankSame(ref _IntPermutation[startIndexOfNextCard], ref _IntPermutation[startIndexOfNextCard - 2]))
+                    if (indexOfCard != _length - 1 && indexOfCard >= 2 && !Card.IsSuitOrRankSame(ref _IntPermutation[indexOfCard], ref _IntPermutation[indexOfCard - 2]))
                         ChainOfEvents.Append(' ');
                     else
-                        if (startIndexOfNextCard == 0 || startIndexOfNextCard == 1)
+                        if (indexOfCard == 0 || indexOfCard == 1)
                         ChainOfEvents.Append(' ');
                     // The grouping looks at the original neighbours two apart, not at the folded
                     // state, so groups show where pairs meet in the laid-out sequence.
-                    if (startIndexOfNextCard >= 2 && Card.IsSuitOrRankSame(ref _IntPermutation[startIndexOfNextCard], ref _IntPermutation[startIndexOfNextCard - 2]) && startIndexOfNextCard != _length - 1)
+                    if (indexOfCard >= 2 && Card.IsSuitOrRankSame(ref _IntPermutation[indexOfCard], ref _IntPermutation[indexOfCard - 2]) && indexOfCard != _length - 1)
                         ChainOfEvents.Append("> <");
                     else
-                        if (startIndexOfNextCard >= 2 && Card.IsSuitOrRankSame(ref _IntPermutation[startIndexOfNextCard], ref _IntPermutation[startIndexOfNextCard - 2]) && startIndexOfNextCard != _length - 1)
+                        if (indexOfCard >= 2 && Card.IsSuitOrRankSame(ref _IntPermutation[indexOfCard], ref _IntPermutation[indexOfCard - 2]) && indexOfCard != _length - 1)
                         ChainOfEvents.Append(' ');
-                    startIndexOfNextCard++;
+                    indexOfCard++;
                 }
                 ChainOfEvents.Append('>');
                 return ChainOfEvents.ToString();
@@ -299,7 +298,7 @@ namespace PMCalculator
             int startIndexOfChain = 2;
             int number = 0;
             int stopIndexOfChain = -1;
-            bool[] temp = new bool[_length];
+            bool[] hand = new bool[_length];
             bool flag = false;
             while (startIndexOfNextCard < _length - 2)
             {
@@ -322,38 +321,38 @@ namespace PMCalculator
                     if (power.Count <= number)
                         power.Add(0);
                     power[number]++;
-                    temp[startIndexOfNextCard] = true;
-                    while (temp[stopIndexOfChain + 1])
+                    hand[startIndexOfNextCard] = true;
+                    while (hand[stopIndexOfChain + 1])
                         stopIndexOfChain++;
-                    while (startIndexOfNextCard > 0 && startIndexOfNextCard > stopIndexOfChain && temp[startIndexOfNextCard])
+                    while (startIndexOfNextCard > 0 && startIndexOfNextCard > stopIndexOfChain && hand[startIndexOfNextCard])
                         startIndexOfNextCard--;
                     if (startIndexOfNextCard != 0 && startIndexOfNextCard > stopIndexOfChain)
                         startIndexOfNextCard--;
-                    while (startIndexOfNextCard > 0 && startIndexOfNextCard > stopIndexOfChain && temp[startIndexOfNextCard])
+                    while (startIndexOfNextCard > 0 && startIndexOfNextCard > stopIndexOfChain && hand[startIndexOfNextCard])
                         startIndexOfNextCard--;
                     if (startIndexOfNextCard < stopIndexOfChain)
                         startIndexOfNextCard = stopIndexOfChain;
-                    while (temp[startIndexOfNextCard])
+                    while (hand[startIndexOfNextCard])
                         startIndexOfNextCard++;
                     indexOfCard = startIndexOfNextCard + 1;
-                    while (indexOfCard < _length && temp[indexOfCard])
+                    while (indexOfCard < _length && hand[indexOfCard])
                         indexOfCard++;
                     indexOfCard++;
-                    while (indexOfCard < _length && temp[indexOfCard])
+                    while (indexOfCard < _length && hand[indexOfCard])
                         indexOfCard++;
                 }
                 else
                 {
                     startIndexOfNextCard++;
-                    while (startIndexOfNextCard < _length - 2 && temp[startIndexOfNextCard])
+                    while (startIndexOfNextCard < _length - 2 && hand[startIndexOfNextCard])
                         startIndexOfNextCard++;
                     if (startIndexOfNextCard < _length - 2)
                     {
                         indexOfCard = startIndexOfNextCard + 1;
-                        while (temp[indexOfCard])
+                        while (hand[indexOfCard])
                             indexOfCard++;
                         indexOfCard++;
-                        while (temp[indexOfCard])
+                        while (hand[indexOfCard])
                             indexOfCard++;
                     }
                     // Undo the stage advance when nothing folded, so empty stages are not counted.
@@ -441,6 +440,8 @@ namespace PMCalculator
             int startIndexOfNextCard = 2;
             int indexOfSimilarCard = 0;
             int startIndexOfChain = -1;
+            int rank;
+            int suit;
             bool[] hand = new bool[Card.TraditionalLength];
             int[,] MasAr = new int[2, Card.TraditionalCountOfSuits];
             // h36 is a field kept between calls and must be cleared so marks from an earlier
@@ -499,38 +500,38 @@ namespace PMCalculator
                 }
             }
             // The last card never folds but is always marked, as in ChainOfEventsToString.
-            indexOfSimilarCard = 0;
-            for (; indexOfSimilarCard < Card.TraditionalLength; indexOfSimilarCard++)
-                if (_IntPermutation[Card.TraditionalLength - 1] == DefPermHex[indexOfSimilarCard])
+            indexOfCard = 0;
+            for (; indexOfCard < Card.TraditionalLength; indexOfCard++)
+                if (_IntPermutation[Card.TraditionalLength - 1] == DefPermHex[indexOfCard])
                 {
-                    h36[indexOfSimilarCard] = 1;
+                    h36[indexOfCard] = 1;
                     break;
                 }
-            startIndexOfNextCard = 0;
+            suit = 0;
             // Copy h36 into _hexes[1] as rank by suit: entry 9 * suit + rank lands at [1, rank,
             // suit].
-            while (startIndexOfNextCard < Card.TraditionalCountOfSuits)
+            while (suit < Card.TraditionalCountOfSuits)
             {
-                indexOfSimilarCard = 0;
-                for (; indexOfSimilarCard < Card.TraditionalCountOfRanks; indexOfSimilarCard++)
-                    _hexes[1, indexOfSimilarCard, startIndexOfNextCard] = h36[Card.TraditionalCountOfRanks * startIndexOfNextCard + indexOfSimilarCard];
-                startIndexOfNextCard++;
+                rank = 0;
+                for (; rank < Card.TraditionalCountOfRanks; rank++)
+                    _hexes[1, rank, suit] = h36[Card.TraditionalCountOfRanks * suit + rank];
+                suit++;
             }
-            startIndexOfNextCard = 0;
+            rank = 0;
             // The two assignments make the loop visit row indexes 0, 2 and 5 only; each pass reads
             // row k and row k + 1, so the pairs are (0,1), (2,3) and (5,6).
-            for (; startIndexOfNextCard < 6; startIndexOfNextCard++)
+            for (; rank < 6; rank++)
             {
-                startIndexOfNextCard = startIndexOfNextCard == 1 ? 2 : startIndexOfNextCard;
-                startIndexOfNextCard = startIndexOfNextCard == 3 ? 5 : startIndexOfNextCard;
-                indexOfSimilarCard = 0;
-                while (indexOfSimilarCard < Card.TraditionalCountOfSuits)
+                rank = rank == 1 ? 2 : rank;
+                rank = rank == 3 ? 5 : rank;
+                suit = 0;
+                while (suit < Card.TraditionalCountOfSuits)
                 {
                     // Row 0 of MasAr takes the four suit bits of the first rank row and row 1
                     // takes those of the next rank row.
-                    MasAr[0, indexOfSimilarCard] = _hexes[1, startIndexOfNextCard, indexOfSimilarCard];
-                    MasAr[1, indexOfSimilarCard] = _hexes[1, startIndexOfNextCard + 1, indexOfSimilarCard];
-                    indexOfSimilarCard++;
+                    MasAr[0, suit] = _hexes[1, rank, suit];
+                    MasAr[1, suit] = _hexes[1, rank + 1, suit];
+                    suit++;
                 }
                 // A polynomial over the eight bits of the two rows, where '*' is AND and '^' is
                 // XOR, so the result is always 0 or 1. Only a result of 1 triggers balancing.
@@ -716,9 +717,9 @@ namespace PMCalculator
                             Parameter++;
                         }
                     }
-                    indexOfSimilarCard = 0;
-                    for (; indexOfSimilarCard < Card.TraditionalCountOfSuits; indexOfSimilarCard++)
-                        _hexes[1, startIndexOfNextCard, indexOfSimilarCard] = MasAr[0, indexOfSimilarCard];
+                    suit = 0;
+                    for (; suit < Card.TraditionalCountOfSuits; suit++)
+                        _hexes[1, rank, suit] = MasAr[0, suit];
                 }
             }
         }
@@ -870,7 +871,7 @@ namespace PMCalculator
             {
                 CountHexagrams();
                 StringBuilder Hexagrams = new StringBuilder();
-                int j, i, temp;
+                int j, i, line;
                 int[] DefaultHexagram = new int[6];
                 // _hexes[0] is rebuilt here on each read, because CountHexagrams fills only
                 // _hexes[1].
@@ -882,7 +883,7 @@ namespace PMCalculator
                 Hexagrams.Append("H1:");
                 for (j = 0; j < Card.TraditionalCountOfSuits; j++)
                 {
-                    temp = 0;
+                    line = 0;
                     Hexagrams.Append(String.Format("h({0})=", Card.Suits[j]));
                     for (i = 0; i < Card.TraditionalCountOfRanks; i++)
                     {
@@ -891,8 +892,8 @@ namespace PMCalculator
                         // HexagramInNumber.
                         if (i != 1 && i != 3 && i != 6)
                         {
-                            DefaultHexagram[temp] = _hexes[0, i, j];
-                            temp++;
+                            DefaultHexagram[line] = _hexes[0, i, j];
+                            line++;
                         }
                     }
                     Hexagrams.Append(String.Format("({0}); ", HexagramInNumber(DefaultHexagram)));
@@ -903,15 +904,15 @@ namespace PMCalculator
                     Hexagrams.Append("H2:");
                     for (j = 0; j < Card.TraditionalCountOfSuits; j++)
                     {
-                        temp = 0;
+                        line = 0;
                         Hexagrams.Append(String.Format("h({0})=", Card.Suits[j]));
                         for (i = 0; i < Card.TraditionalCountOfRanks; i++)
                         {
                             Hexagrams.Append(_hexes[1, i, j].ToString());
                             if (i != 1 && i != 3 && i != 6)
                             {
-                                DefaultHexagram[temp] = _hexes[1, i, j];
-                                temp++;
+                                DefaultHexagram[line] = _hexes[1, i, j];
+                                line++;
                             }
                         }
                         Hexagrams.Append(String.Format("({0}); ", HexagramInNumber(DefaultHexagram)));
