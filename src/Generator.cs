@@ -87,16 +87,16 @@ namespace PMCalculator
             int TrueCounter = 0;
             for (int t = 0, p = 0; t < Template.Length; t++)
             {
-                int temp = Template[t];
-                if (temp >= 0 && temp <= 35)
+                int code = Template[t];
+                if (code >= 0 && code <= 35)
                 {
-                    OneceUseTemplate[p] = temp; DontMove[p] = true; p++;
+                    OneceUseTemplate[p] = code; DontMove[p] = true; p++;
                 }
-                else if (temp >= 36 && temp <= 49)
+                else if (code >= 36 && code <= 49)
                 {
-                    OneceUseTemplate[p] = temp; p++;
+                    OneceUseTemplate[p] = code; p++;
                 }
-                else if (temp == 50)
+                else if (code == 50)
                 {
                     // The run length is drawn between an even share of the remaining free slots
                     // and all of them. Example: 36 slots, 4 pinned cards, no runs placed yet, two
@@ -107,7 +107,7 @@ namespace PMCalculator
                     TrueCounter += CountOfPutTemplates;
                     MetaMultyCounter++;
                     for (int i = 0; i < CountOfPutTemplates; i++)
-                        OneceUseTemplate[p++] = temp - 1;
+                        OneceUseTemplate[p++] = code - 1;
 
                 }
             }
@@ -246,7 +246,7 @@ namespace PMCalculator
         /// </summary>
         bool CheckCorreckt(out int p)
         {
-            bool[] p2 = new bool[Card.TraditionalLength];
+            bool[] hand = new bool[Card.TraditionalLength];
             int c1 = 2;
             int c3 = 0;
             p = -1;
@@ -254,7 +254,7 @@ namespace PMCalculator
             while (c3 < Card.TraditionalLength - 2 && Permutation2[c1] != -1)
             {
                 int i = c3 + 1;
-                while (p2[i]) i++;
+                while (hand[i]) i++;
                 if (IsCorrect(Permutation2[c3], dinamicFACT[Permutation2[i]], Permutation2[c1], dinamicFACT[Permutation2[c1]]))
                 {
                     if (Card.IsSuitOrRankSame(ref Permutation2[c3], ref Permutation2[c1]))
@@ -263,17 +263,17 @@ namespace PMCalculator
                             dinamicFACT[Permutation2[c3]] = (int)ChkStatus.onlyCard;
                         if (dinamicFACT[Permutation2[i]] == (int)ChkStatus.hvCardTop)
                             dinamicFACT[Permutation2[i]] = (int)ChkStatus.hvCardLeft;
-                        p2[c3] = true;
-                        while (p2[LeftAbsb + 1]) LeftAbsb++;
-                        while (c3 > 0 && c3 > LeftAbsb && p2[c3]) c3--;
+                        hand[c3] = true;
+                        while (hand[LeftAbsb + 1]) LeftAbsb++;
+                        while (c3 > 0 && c3 > LeftAbsb && hand[c3]) c3--;
                         if (c3 != 0 && c3 > LeftAbsb) c3--;
-                        while (c3 > 0 && c3 > LeftAbsb && p2[c3]) c3--;
+                        while (c3 > 0 && c3 > LeftAbsb && hand[c3]) c3--;
                         if (c3 < LeftAbsb) c3 = LeftAbsb;
-                        while (p2[c3]) c3++;
+                        while (hand[c3]) c3++;
                         c1 = c3 + 1;
-                        while (c1 < Card.TraditionalLength && p2[c1]) c1++;
+                        while (c1 < Card.TraditionalLength && hand[c1]) c1++;
                         c1++;
-                        while (c1 < Card.TraditionalLength && p2[c1]) c1++;
+                        while (c1 < Card.TraditionalLength && hand[c1]) c1++;
                     }
                     else
                     {
@@ -281,13 +281,13 @@ namespace PMCalculator
                             dinamicFACT[Permutation2[i - 1]]) || c3 == 0)
                         {
                             c3++;
-                            while (c3 < Card.TraditionalLength - 2 && p2[c3]) c3++;
+                            while (c3 < Card.TraditionalLength - 2 && hand[c3]) c3++;
                             if (c3 < Card.TraditionalLength - 2)
                             {
                                 c1 = c3 + 1;
-                                while (p2[c1]) c1++;
+                                while (hand[c1]) c1++;
                                 c1++;
-                                while (p2[c1]) c1++;
+                                while (hand[c1]) c1++;
                             }
                         }
                         else
