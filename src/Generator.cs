@@ -112,7 +112,7 @@ namespace PMCalculator
                 }
             }
         }
-        void change(ref int x, ref int y)
+        void Swap(ref int x, ref int y)
         {
             int tmp = x;
             x = y;
@@ -172,7 +172,7 @@ namespace PMCalculator
                                 // Moves the requested card into its pinned slot. Pinned slots are
                                 // filled in index order, so an earlier placement can be disturbed
                                 // only if the same card is pinned twice.
-                                change(ref Permutation[j], ref Permutation[i]);
+                                Swap(ref Permutation[j], ref Permutation[i]);
                                 break;
                             }
                     }
@@ -184,7 +184,7 @@ namespace PMCalculator
                 // A swap happens only when neither slot is pinned, so pinned cards survive the
                 // shuffle.
                 if (!DontMove[i] && !DontMove[j])
-                    change(ref Permutation[i], ref Permutation[j]);
+                    Swap(ref Permutation[i], ref Permutation[j]);
             }
             // Tries to make the last needed card match the card two places before it by rank or
             // suit, by swapping a card that matches it into the slot two places before it.
@@ -193,7 +193,7 @@ namespace PMCalculator
                 for (i = 0; i < Permutation.Length; i++)
                     if (Card.IsSuitOrRankSame(ref Permutation[i], ref Permutation[LengthOfNeededCoE - 1]) && !DontMove[i])
                     {
-                        change(ref Permutation[i], ref Permutation[LengthOfNeededCoE - 3]);
+                        Swap(ref Permutation[i], ref Permutation[LengthOfNeededCoE - 3]);
                         break;
                     }
             }
@@ -204,7 +204,7 @@ namespace PMCalculator
                     int[] ind = FindAndPaste(i, null);
                     for (int q = 0; q < ind.Length - 1; q++)
                     {
-                        change(ref Permutation[ind[q]], ref Permutation[ind[q + 1]]);
+                        Swap(ref Permutation[ind[q]], ref Permutation[ind[q + 1]]);
                     }
                 }
             }
@@ -338,14 +338,14 @@ namespace PMCalculator
             {
                 // Reorders ranks within each suit block of 9 so that both the candidate card order
                 // and its status codes follow the same new layout.
-                change(ref n[i], ref n[2 + i]); change(ref dinamicTASK[i], ref dinamicTASK[2 + i]); change(ref dinamicFACT[i], ref dinamicFACT[2 + i]);
-                change(ref n[3 + i], ref n[2 + i]); change(ref dinamicTASK[3 + i], ref dinamicTASK[2 + i]); change(ref dinamicFACT[3 + i], ref dinamicFACT[2 + i]);
-                change(ref n[6 + i], ref n[5 + i]); change(ref dinamicTASK[6 + i], ref dinamicTASK[5 + i]); change(ref dinamicFACT[6 + i], ref dinamicFACT[5 + i]);
+                Swap(ref n[i], ref n[2 + i]); Swap(ref dinamicTASK[i], ref dinamicTASK[2 + i]); Swap(ref dinamicFACT[i], ref dinamicFACT[2 + i]);
+                Swap(ref n[3 + i], ref n[2 + i]); Swap(ref dinamicTASK[3 + i], ref dinamicTASK[2 + i]); Swap(ref dinamicFACT[3 + i], ref dinamicFACT[2 + i]);
+                Swap(ref n[6 + i], ref n[5 + i]); Swap(ref dinamicTASK[6 + i], ref dinamicTASK[5 + i]); Swap(ref dinamicFACT[6 + i], ref dinamicFACT[5 + i]);
             }
             for (i = 0; i < Card.TraditionalLength; i++)
             {
                 j = rand.Next(0, Card.TraditionalLength);
-                change(ref n[j], ref n[i]);
+                Swap(ref n[j], ref n[i]);
             }
             MakeOneceUseTemplate();
             for (i = 0; i < Card.TraditionalLength; i++)
